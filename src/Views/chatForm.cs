@@ -235,7 +235,7 @@ namespace BelraTro.ReallySimpleIM
     private bool hotKeyRegistered = false;
 
     [DebuggerHidden]
-    protected override void WndProc(ref Message m)
+    protected override void WndProc(ref System.Windows.Forms.Message m)
     {
       if (m.Msg == SafeNativeMethods.WmHotKey && (int)m.WParam == 0)
         InvokeIfRequired(() => this.Visible = !this.Visible);
