@@ -28,8 +28,12 @@ namespace BelraTro.ReallySimpleIM
     static void RunSingleInstanceOf(MethodInvoker m)
     {
       EventWaitHandleSecurity security = new EventWaitHandleSecurity();
-      security.AddAccessRule(new EventWaitHandleAccessRule(WindowsIdentity.GetCurrent().User, EventWaitHandleRights.Modify, AccessControlType.Allow));
-      security.AddAccessRule(new EventWaitHandleAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), EventWaitHandleRights.ReadPermissions, AccessControlType.Allow));
+      try
+      {
+        security.AddAccessRule(new EventWaitHandleAccessRule(WindowsIdentity.GetCurrent().User, EventWaitHandleRights.Modify, AccessControlType.Allow));
+        security.AddAccessRule(new EventWaitHandleAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), EventWaitHandleRights.ReadPermissions, AccessControlType.Allow));
+      }
+      catch (NotImplementedException) { security = null; } // not on Mono
 
       bool firstInstance;
       try

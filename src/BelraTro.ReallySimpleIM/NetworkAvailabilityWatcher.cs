@@ -73,12 +73,14 @@ namespace BelraTro.ReallySimpleIM
 				if (!net.SupportsMulticast) continue;
 				if (net.IsReceiveOnly) continue;
 				foreach (UnicastIPAddressInformation ip in net.GetIPProperties().UnicastAddresses) {
-					if (ip.DuplicateAddressDetectionState != DuplicateAddressDetectionState.Preferred) continue;
+					try { if (ip.DuplicateAddressDetectionState != DuplicateAddressDetectionState.Preferred) continue; }
+					catch (NotImplementedException) { } // not on Mono
 					// IPv6 works*, use below to filter that out
 					//    * http://www.microsoft.com/technet/community/columns/cableguy/cg0707.mspx
 					//    * and http://www.microsoft.com/communities/newsgroups/en-us/default.aspx?query=broadcast+ipv6+protocol+unreachable
 					if (ip.Address.AddressFamily != AddressFamily.InterNetwork) continue;
-					Debug.WriteLine(string.Format("Network available by interface ID {0} '{1}' a {2} on {3} with {4} seconds left prefered and {5} seconds valid.", net.Id, net.Name, net.NetworkInterfaceType, ip.Address, ip.AddressPreferredLifetime, ip.AddressValidLifetime));
+					try { Debug.WriteLine(string.Format("Network available by interface ID {0} '{1}' a {2} on {3} with {4} seconds left prefered and {5} seconds valid.", net.Id, net.Name, net.NetworkInterfaceType, ip.Address, ip.AddressPreferredLifetime, ip.AddressValidLifetime)); }
+					catch (NotImplementedException) { } // not on Mono
 					return true;
 				}
 			}
