@@ -41,7 +41,7 @@ namespace BelraTro.ReallySimpleIM
     {
       this.InvokeIfRequired(() =>
       {
-        chatRichTextBox.ReadOnly = e.NetworkAvailable;
+        messageRichTextBox.ReadOnly = !e.NetworkAvailable;
         userListView.Enabled = e.NetworkAvailable;
 
         messageRichTextBox_TextChanged(null, null);
