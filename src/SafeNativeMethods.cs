@@ -41,7 +41,7 @@ namespace BelraTro.ReallySimpleIM
     [return: MarshalAs(UnmanagedType.Bool)]
     static extern bool NativeUnregisterHotKey(IntPtr hWnd, int id);
 
-    /// <summary>Lets the process that owns the foreground window be brought forward by any process.</summary>
+    /// <summary>Allows any process, such as the running instance, to set the foreground window.</summary>
     internal static void AllowSetWindowForeground()
     {
       NativeAllowSetForegroundWindow(ASFW_ANY);
