@@ -113,7 +113,7 @@ namespace BelraTro.ReallySimpleIM
 		public void Dispose()
 		{
 			lock (syncRoot) {
-				if (!started) throw new InvalidOperationException(Resources.InstanceNotStarted);
+				if (!started) { disposed = true; return; } // nothing to release
 				if (disposed) return;
 				disposed = true;
 				online = null;

@@ -88,6 +88,7 @@ namespace BelraTro.ReallySimpleIM
             NetworkProvider idle = new NetworkProvider(); // never started, so it binds nothing
             Assert.Throws<ArgumentNullException>(() => idle.SendMessage(null));
             Assert.Equal(Resources.InstanceNotStarted, Assert.Throws<InvalidOperationException>(() => idle.SendMessage("early")).Message);
+            idle.Dispose(); // no wrong use: it must not throw
 
             using (ProviderHarness h = new ProviderHarness())
                 Assert.Equal(Resources.InstanceAlreadyStarted, Assert.Throws<InvalidOperationException>(() => h.Provider.Start()).Message);
