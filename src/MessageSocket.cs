@@ -89,6 +89,9 @@ namespace BelraTro.ReallySimpleIM {
 
                     receiveCallback(message, source);
                 }
+                catch (SocketException) {
+                    // e.g. a connection reset after a datagram to a closed peer port; keep receiving
+                }
                 finally {
                     if (!disposed)
                         socket.BeginReceive(ProcessReceive, null);
