@@ -40,8 +40,7 @@ namespace BelraTro.ReallySimpleIM {
                 return false;
 
             MessageType type = (MessageType)messageBytes[0];
-            String contentToke = Encoding.UTF8.GetString(messageBytes, 1, messageBytes.Length - 1);
-            String content = contentToke.Split('\0')[0];
+            String content = Encoding.UTF8.GetString(messageBytes, 1, messageBytes.Length - 1).Split('\0')[0];
 
             message = new Message(type, content);
             return true;

@@ -66,8 +66,7 @@ namespace BelraTro.ReallySimpleIM
 		// compare http://support.microsoft.com/kb/836834 and http://support.microsoft.com/kb/249847 and http://www.codeproject.com/dotnet/connection_check_2.asp
 		static bool NetworkReallyAvailable()
 		{
-			NetworkInterface[] nis = NetworkInterface.GetAllNetworkInterfaces();
-			foreach (NetworkInterface net in nis) {
+			foreach (NetworkInterface net in NetworkInterface.GetAllNetworkInterfaces()) {
 				if (net.OperationalStatus != OperationalStatus.Up) continue;
 				if (net.NetworkInterfaceType == NetworkInterfaceType.Loopback) continue;
 				if (!net.SupportsMulticast) continue;
