@@ -43,7 +43,7 @@ namespace BelraTro.ReallySimpleIM
 
         // Immediately after object creation, the provider should be started or disposed.
         // Otherwise, EventHandlers won't have been hooked to UserStatusChanged, MessageReceived,
-        // NetworkAvailabilited::NetworkAvailabilityChanged, etc.
+        // NetworkChange::NetworkAvailabilityChanged, etc.
         public void Start() {
             lock (syncRoot) {
                 if (disposed)
