@@ -102,7 +102,7 @@ namespace BelraTro.ReallySimpleIM
       instanceEventWaitHandle.Set();
     }
 
-    static void OtherInstanceSignaled(object state, bool b)
+    static void OtherInstanceSignaled(object state, bool timedOut)
     {
       if (Application.OpenForms.Count < 1)
         Process.Start(Application.ExecutablePath);

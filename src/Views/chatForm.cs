@@ -291,16 +291,16 @@ namespace BelraTro.ReallySimpleIM
     {
       ContainerControl container = this;
 
-      Control ActiveControl = null;
+      Control activeControl = null;
 
       while (container != null)
       {
-        ActiveControl = container.ActiveControl;
+        activeControl = container.ActiveControl;
 
-        container = ActiveControl as ContainerControl;
+        container = activeControl as ContainerControl;
       }
 
-      return ActiveControl == null || ActiveControl.Focused;
+      return activeControl == null || activeControl.Focused;
     }
 
     private void chatRichTextBox_LinkClicked(object sender, LinkClickedEventArgs e)
