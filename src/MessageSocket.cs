@@ -20,7 +20,7 @@ namespace BelraTro.ReallySimpleIM {
         private OnMessageReceived receiveCallback;
 
         internal MessageSocket(UInt16 port, Object syncRoot, OnMessageReceived receiveCallback) {
-            if (port == 0 || port == 65535)
+            if (port == 0 || port == IPEndPoint.MaxPort)
                 throw new ArgumentOutOfRangeException("port");
 
             if (syncRoot == null)

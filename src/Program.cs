@@ -41,7 +41,7 @@ namespace BelraTro.ReallySimpleIM
         using (EventWaitHandle instanceEventWaitHandle = new EventWaitHandle(false, EventResetMode.AutoReset, InstanceWaitHandleName, out firstInstance, security))
           if (firstInstance)
           {
-            ThreadPool.RegisterWaitForSingleObject(instanceEventWaitHandle, new WaitOrTimerCallback(OtherInstanceSignaled), instanceEventWaitHandle, -1, false);
+            ThreadPool.RegisterWaitForSingleObject(instanceEventWaitHandle, new WaitOrTimerCallback(OtherInstanceSignaled), instanceEventWaitHandle, Timeout.Infinite, false);
             m();
           }
           else

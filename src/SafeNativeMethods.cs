@@ -13,7 +13,7 @@ namespace BelraTro.ReallySimpleIM
     internal const int WmHotKey = 0x0312;
     internal const int ERROR_HOTKEY_ALREADY_REGISTERED = 1409;
 
-    const int HotKeyId = 0;
+    internal const int HotKeyId = 0;
     const int ASFW_ANY = -1;
     const int SW_RESTORE = 9;
 

@@ -237,7 +237,7 @@ namespace BelraTro.ReallySimpleIM
     [DebuggerHidden]
     protected override void WndProc(ref System.Windows.Forms.Message m)
     {
-      if (m.Msg == SafeNativeMethods.WmHotKey && (int)m.WParam == 0)
+      if (m.Msg == SafeNativeMethods.WmHotKey && (int)m.WParam == SafeNativeMethods.HotKeyId)
         InvokeIfRequired(() => this.Visible = !this.Visible);
       else
         base.WndProc(ref m);
